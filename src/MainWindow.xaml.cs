@@ -545,10 +545,11 @@ namespace elrodor
         /// <param name="e"></param>
         private void ComboBoxLoaded(object sender, RoutedEventArgs e)
         {
+            // Read before the reload, whose empty selection saves a null last port.
+            string lastPortSelected = elrodor.Properties.Settings.Default.LastComPort;
+
             //Reload the Port list
             this.ReloadPortList(sender, e);
-
-            string lastPortSelected = elrodor.Properties.Settings.Default.LastComPort;
 
             //Check if the current Port exist if not checks the last port selected, if not checks if the last port selected exist
             // if not it picks the first port of the list. 
