@@ -97,6 +97,7 @@ namespace elrodor
             Workbooks workbooks = null;
             Workbook workbookPlantilla = null;
             Worksheet worksheet = null;
+            bool filled = false;
 
             try
             {
@@ -112,6 +113,7 @@ namespace elrodor
                 FillDataInExcel<string>(parser.GetContentPlaceholderHeader(), PLACEHOLDER_HEADER, worksheet, excel, true, parser);
                 FillDataInExcel<float>(parser.GetContentPlaceholderData(), PLACEHOLDER_DATA, worksheet, excel, false, parser);
                 FillDataInExcel<string>(parser.GetContentPlaceholderStatistics(), PLACEHOLDER_STATISTICS, worksheet, excel, false, parser);
+                filled = true;
             }
             catch (Exception ex)
             {
@@ -128,13 +130,14 @@ namespace elrodor
                     // workbookPlantilla is its own COM reference and stays usable.
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(workbooks);
                     workbooks = null;
-                    // SaveAs runs in finally, so the output file is written even when filling
-                    // failed part way, as long as the template opened; if Open threw,
-                    // workbookPlantilla is null and the resulting exception lands in the catch
-                    // below.
-                    workbookPlantilla.SaveAs(OutputPath(), XlFileFormat.xlOpenXMLWorkbook
-                                        , Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlNoChange,
-                                          Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    // Only a fully filled workbook is saved, so a failed export leaves the
+                    // existing output file as it was.
+                    if (filled)
+                    {
+                        workbookPlantilla.SaveAs(OutputPath(), XlFileFormat.xlOpenXMLWorkbook
+                                            , Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlNoChange,
+                                              Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -545,11 +548,10 @@ namespace elrodor
         /// <param name="e"></param>
         private void ComboBoxLoaded(object sender, RoutedEventArgs e)
         {
-            // Read before the reload, whose empty selection saves a null last port.
-            string lastPortSelected = elrodor.Properties.Settings.Default.LastComPort;
-
             //Reload the Port list
             this.ReloadPortList(sender, e);
+
+            string lastPortSelected = elrodor.Properties.Settings.Default.LastComPort;
 
             //Check if the current Port exist if not checks the last port selected, if not checks if the last port selected exist
             // if not it picks the first port of the list. 
@@ -579,14 +581,19 @@ namespace elrodor
             ComboBox comboBox = sender as ComboBox;
             var selectedItem = comboBox.SelectedItem as string;
 
+            // A reload clears the selection first; that null item keeps the current and last port.
+            if (selectedItem == null)
+            {
+                return;
+            }
+
             //Save last Port Selected in the config file
             elrodor.Properties.Settings.Default.LastComPort = selectedItem;
             elrodor.Properties.Settings.Default.Save();
             
             this.portName = selectedItem;
 
-            // Each selection change reopens the port; a null item from an empty or reloaded list
-            // is passed on as it is.
+            // Each selection change reopens the port.
             this.comPortThread.OpenPort(this.portName);
         }
 
