@@ -188,8 +188,6 @@ namespace elrodor
         /// </summary>
         private void FillDataInExcel<T>(List<String> dataList, string placeholder, Worksheet worksheet, Application excel, bool isHeader, TemplateParser parser)
         {
-            object misValue = System.Reflection.Missing.Value;
-
             Range allUsedRange = worksheet.UsedRange;
             // Partial match on formulas, so "$Data" also matches inside a cell such as "$Data2";
             // the first match searching by rows wins.
