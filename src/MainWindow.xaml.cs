@@ -599,7 +599,7 @@ namespace elrodor
         /// Returns all the port name list. 
         /// </summary>
         /// <returns></returns>
-        private string[] PrintPorts() {
+        private string[] GetSortedPortNames() {
             string[] currentPortList = System.IO.Ports.SerialPort.GetPortNames();
             // Ordinal sort, so "COM10" comes before "COM2".
             Array.Sort(currentPortList);
@@ -631,7 +631,7 @@ namespace elrodor
         {
             // Replacing ItemsSource clears the selection, which raises SelectionChanged with a
             // null item.
-            this.portsList = PrintPorts();
+            this.portsList = GetSortedPortNames();
             _comboBoxPorts.ItemsSource = this.portsList;
         }
 
